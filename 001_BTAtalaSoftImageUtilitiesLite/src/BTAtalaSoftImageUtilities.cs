@@ -52,7 +52,7 @@ namespace BTAtalaSoftImageUtilitiesLite
                             fs.Seek(0, SeekOrigin.Begin);
 
                             //read the requested page
-                            if (iImageCount > 0 && iImageCount >= iPageToRetreive)
+                            if (iImageCount > 0 && iImageCount > iPageToRetreive)
                             {
                                 btImage = tifDecoder.Read(fs, iPageToRetreive, null);
                             }

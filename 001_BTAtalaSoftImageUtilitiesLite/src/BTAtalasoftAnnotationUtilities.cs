@@ -44,7 +44,7 @@ namespace BTAtalaSoftImageUtilitiesLite
                         {
                             try
                             {
-                                fs.Seek(frameIndex, SeekOrigin.Begin);
+                                fs.Seek(0, SeekOrigin.Begin);
                                 //the TiffDecoder.GetTiffTag is a static method that takes the tag id,
                                 //the stream and the frame index
                                 //the WANG annotations are in tag 32932

@@ -36,8 +36,8 @@ namespace BTAtalaSoftImageUtilitiesLite
         /// </summary>
         int iImageRotationOption = 0;
         /// <summary>
-        /// Read and written only through BTCurrentZoomMode. SetZoomMode changes the viewer's
-        /// AutoZoom and leaves this field as it is.
+        /// Read and written through BTCurrentZoomMode. SetZoomMode sets it to the mode it gives
+        /// the viewer.
         /// </summary>
         AutoZoomMode iCurrentZoomMode = AutoZoomMode.FitToWidth;
         int iCurrentVisiblePage = 1;
@@ -236,9 +236,9 @@ namespace BTAtalaSoftImageUtilitiesLite
                     }
                 case "Zoom In":
                     {
-                        // Leaving an auto mode goes through SetZoomMode(None), which resets Zoom
-                        // to 1.0 first. From Fit to Width at, say, 0.63, the first Zoom In
-                        // therefore gives 1.0 + 0.1 = 1.1, not 0.73.
+                        // Leaving an auto mode goes through SetZoomMode(None), which keeps the
+                        // factor shown. From Fit to Width at, say, 0.63, the first Zoom In
+                        // therefore gives 0.73.
                         if (anv1.AutoZoom != AutoZoomMode.None)
                         {
                             SetZoomMode(AutoZoomMode.None);
@@ -293,6 +293,7 @@ namespace BTAtalaSoftImageUtilitiesLite
             // the designer order None, Best Fit, Best Fit Shrink Only, Fit to Width, Fit to
             // Height. Inserting any non-menu item, such as a separator, makes the casts throw.
             anv1.AutoZoom = mode;
+            iCurrentZoomMode = mode;
             ToolStripMenuItem tsi;
 
             tsi = (ToolStripMenuItem)toolStripDropDownButton2.DropDownItems[0];
@@ -307,11 +308,10 @@ namespace BTAtalaSoftImageUtilitiesLite
             tsi.CheckState = CheckState.Unchecked;
 
 
-            // Only None resets the zoom to 1.0 and re-enables the zoom buttons. The other modes
+            // Only None re-enables the zoom buttons, keeping the factor shown. The other modes
             // leave the zoom buttons as they were.
             if (mode == AutoZoomMode.None)
             {
-                anv1.Zoom = 1.0;
                 toolStripZoomIn.Enabled = true;
                 toolStripZoomOut.Enabled = true;
 
@@ -344,6 +344,7 @@ namespace BTAtalaSoftImageUtilitiesLite
                     tsi.CheckState = CheckState.Checked;
                 }
             }
+            raiseImageZoomModeChangedEvent();
         }
         /// <summary>
         /// ToolStrip button to set the AutoZoom property to BestFit on the Atalasoft AnnotateviewControl. 

@@ -1007,7 +1007,7 @@ namespace SellaTix
             BTLog.BTLogInstance.Trace("PrintTIF()::The value of checkBoxPrintDialog is : " + checkBoxPrintDialog.Checked.ToString());
             try
             {
-                BTIncreaseAnnotationFontSizeForPrint(anv.CreateGraphics(), file, iCurrentFontSize, BTAtalasoftAnnotationUtilities.BTAnnotationLocation.Right);
+                BTIncreaseAnnotationFontSizeForPrint(anv.CreateGraphics(), file, iCurrentFontSize, BTAtalasoftAnnotationUtilities.BTAnnotationLocation.TopRight);
 
                 BTAtalaSoftImageUtilities.BTInitializeAtalasoftDocumentAnnotationViewer(anv);                
                 BTAtalaSoftImageUtilities.BTAtalasoftLoadMultipleImageFilesDocAnnView(anv, file, false, this.BTSpecialFolderLocalApplicationData, true);
@@ -1192,7 +1192,7 @@ namespace SellaTix
                         if (annTag != null)
                         {
                             byte[] data = (byte[])annTag.Data;
-                            tmpAnnotationViewer.Annotations.Load(data, tmpAnnotationViewer.Annotations.CurrentLayer, AnnotationDataFormat.Xfdf);
+                            tmpAnnotationViewer.Annotations.Load(data, tmpAnnotationViewer.Annotations.CurrentLayer, AnnotationDataFormat.Wang);
 
                             if ((null != tmpAnnotationViewer.Annotations.CurrentLayer))
                             {
@@ -1227,15 +1227,15 @@ namespace SellaTix
                                                 
                                                 switch (location)
                                                 {
-                                                    case (BTAtalasoftAnnotationUtilities.BTAnnotationLocation.Left):
+                                                    case (BTAtalasoftAnnotationUtilities.BTAnnotationLocation.TopLeft):
                                                         tmpxy.X = 50;
                                                         tmpxy.Y = 25;
                                                         break;
-                                                    case (BTAtalasoftAnnotationUtilities.BTAnnotationLocation.Center):
+                                                    case (BTAtalasoftAnnotationUtilities.BTAnnotationLocation.TopCenter):
                                                         tmpxy.X = imageSize.Width / 2 - (tmpTextAnn.Size.Width / 2);
                                                         tmpxy.Y = 25;
                                                         break;
-                                                    case (BTAtalasoftAnnotationUtilities.BTAnnotationLocation.Right):
+                                                    case (BTAtalasoftAnnotationUtilities.BTAnnotationLocation.TopRight):
                                                         tmpxy.X = imageSize.Width - (tmpTextAnn.Size.Width + 20);
                                                         tmpxy.Y = 25;
                                                         break;
@@ -1458,7 +1458,7 @@ namespace SellaTix
 
             System.Type t = this.GetType().GetInterface("IOleObject", true);
 
-            object client_site = t.InvokeMember("GetClientSite", System.Reflection.BindingFlags.Instance |
+            object client_site = t == null ? null : t.InvokeMember("GetClientSite", System.Reflection.BindingFlags.Instance |
                                                                  System.Reflection.BindingFlags.Public |
                                                                  System.Reflection.BindingFlags.InvokeMethod,
                                                                  null, this, null);

@@ -1,0 +1,11 @@
+namespace SellaTix
+{
+    /// <summary>
+    /// Kind of document a download is saved as.
+    /// </summary>
+    public enum BTFileType
+    {
+        PDF,
+        TIF
+    }
+}
