@@ -104,7 +104,7 @@ namespace Atalasoft.Imaging.WinControls
 
         public int FrameIndex { get; private set; }
 
-        public string Caption { get; private set; }
+        internal string Caption { get; private set; }
 
         public bool Selected
         {
