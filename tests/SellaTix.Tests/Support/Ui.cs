@@ -10,8 +10,8 @@ using Xunit;
 namespace SellaTix.Tests
 {
     /// <summary>
-    /// Runs test bodies on one WinForms thread, pumps messages while waiting, and closes every
-    /// message box that opens (on any thread), keeping its text.
+    /// Runs test bodies on one WinForms thread and closes the forms they leave open; pumps messages
+    /// while waiting; closes every message box that opens (on any thread), keeping its text.
     /// </summary>
     public static class Ui
     {
@@ -53,6 +53,13 @@ namespace SellaTix.Tests
                 catch (Exception ex)
                 {
                     failure = ex;
+                }
+                foreach (Form form in new List<Form>(Application.OpenForms.Cast()))
+                {
+                    if (form != host)
+                    {
+                        form.Dispose();
+                    }
                 }
             }));
             if (failure != null)
