@@ -340,6 +340,7 @@ namespace Atalasoft.Annotate.UI
         private AutoZoomMode autoZoom = AutoZoomMode.None;
         private MouseToolType mouseTool;
         private double zoom = 1.0;
+        private Point dragStart;
 
         public AnnotateViewer()
         {
@@ -484,6 +485,21 @@ namespace Atalasoft.Annotate.UI
         {
             base.OnResize(e);
             UpdateView();
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            dragStart = e.Location;
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (mouseTool == MouseToolType.Selection && Selection != null)
+            {
+                Selection.Drawn(Rectangle.FromLTRB(Math.Min(dragStart.X, e.X), Math.Min(dragStart.Y, e.Y), Math.Max(dragStart.X, e.X), Math.Max(dragStart.Y, e.Y)));
+            }
         }
 
         protected override void OnPaint(PaintEventArgs e)

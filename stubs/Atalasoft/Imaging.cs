@@ -93,6 +93,11 @@ namespace Atalasoft.Imaging
 
         public ImageCollection(string fileName, ProgressEventHandler progress)
         {
+            Load(fileName);
+        }
+
+        internal void Load(string fileName)
+        {
             using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 foreach (AtalaImage image in TiffIO.ReadImages(TiffIO.ReadFromCurrent(fs)))
@@ -177,13 +182,7 @@ namespace Atalasoft.Imaging
         public void Open(string fileName)
         {
             images.Clear();
-            using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                foreach (AtalaImage image in TiffIO.ReadImages(TiffIO.ReadFromCurrent(fs)))
-                {
-                    images.Add(image);
-                }
-            }
+            images.Load(fileName);
         }
 
         public void ApplyCommand(ImageCommand command)

@@ -79,6 +79,12 @@ namespace Atalasoft.Imaging.WinControls
         public void SetDisplayBounds(RectangleF bounds)
         {
             Bounds = Rectangle.Round(bounds);
+        }
+
+        /// <summary>The user drew the rectangle.</summary>
+        internal void Drawn(Rectangle bounds)
+        {
+            Bounds = bounds;
             if (Changed != null)
             {
                 Changed(this, new RubberbandEventArgs());
