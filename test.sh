@@ -3,13 +3,17 @@
 # builds everything and runs all tests under Xvfb. Run as root from anywhere.
 set -e
 cd "$(dirname "$0")"
-need=""
-for p in mono-devel libgdiplus xvfb xauth cups-daemon cups-client cups-bsd; do
-    dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"
-done
-if [ -n "$need" ]; then
+missing() {
+    for p in "$@"; do
+        dpkg -s "$p" >/dev/null 2>&1 || echo "$p"
+    done
+}
+mono=$(missing mono-devel libgdiplus xvfb xauth)
+cups=$(missing cups-daemon cups-client cups-bsd)
+if [ -n "$mono$cups" ]; then
     apt-get update -qq
-    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq --no-install-recommends $need
+    [ -z "$mono" ] || DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $mono
+    [ -z "$cups" ] || DEBIAN_FRONTEND=noninteractive apt-get install -y -qq --no-install-recommends $cups
 fi
 sh stubs/setup.sh
 xvfb-run -a env MONO_IOMAP=all dotnet test SellaTix.slnx
