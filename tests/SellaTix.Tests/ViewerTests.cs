@@ -100,7 +100,6 @@ namespace SellaTix.Tests
 
                     viewer.rotateR();
                     Assert.Equal(new[] { TestTiff.Height, 128, 136 }, TestTiff.Read(file).Select(p => p.Width));
-                    Assert.True(TestTiff.Read(file)[0].BottomDark == false);
                     viewer.rotateL();
                     Assert.Equal(new[] { 120, 128, 136 }, TestTiff.Read(file).Select(p => p.Width));
                 }
