@@ -377,6 +377,11 @@ namespace Atalasoft.Imaging.WinControls
             {
                 AtalaImage image = images[page];
                 Rectangle area = ScaleMode == PrintScaleMode.FitToEdges ? e.PageBounds : e.MarginBounds;
+                if (area.Width <= 0 || area.Height <= 0)
+                {
+                    // Mono reports no printable area, so the caller's margins built from it leave no room: fit to the paper.
+                    area = e.PageBounds;
+                }
                 if (OriginAtMargins)
                 {
                     area.Offset(-e.MarginBounds.X, -e.MarginBounds.Y);

@@ -33,6 +33,13 @@ namespace SellaTix.Tests
             return Regex.Matches(File.ReadAllText(job), "^%%Page:", RegexOptions.Multiline).Count;
         }
 
+        /// <summary>True when every page's drawn content is wider than half the paper; a blank page has next to none.</summary>
+        private static bool EveryPageShowsTheImage(string job)
+        {
+            MatchCollection boxes = Regex.Matches(File.ReadAllText(job), @"^%%PageBoundingBox: (-?\d+) -?\d+ (-?\d+)", RegexOptions.Multiline);
+            return boxes.Count > 0 && boxes.Cast<Match>().All(m => int.Parse(m.Groups[2].Value) - int.Parse(m.Groups[1].Value) > 300);
+        }
+
         [Fact]
         public void PrintCartShowsTheInstalledPrintersWithTheDefaultSelected()
         {
@@ -77,6 +84,7 @@ namespace SellaTix.Tests
                     Assert.Contains(shown, s => s.EndsWith("Printing Complete."));
                     Assert.Equal(2, jobs.Length);
                     Assert.Equal(2, PrintedPages(jobs.Single(j => j.EndsWith(".ps"))));
+                    Assert.True(EveryPageShowsTheImage(jobs.Single(j => j.EndsWith(".ps"))));
                     Assert.Equal(pdf, File.ReadAllBytes(jobs.Single(j => j.EndsWith(".pdf"))));
                 }
             });
@@ -99,7 +107,9 @@ namespace SellaTix.Tests
                 Assert.Equal(14, text.Font.Size);
                 Assert.Equal(300 - (text.Size.Width + 20), text.Location.X);
                 Assert.Equal(25, text.Location.Y);
-                Assert.Equal(2, PrintedPages(NewJobs(before, 1).Single()));
+                string job = NewJobs(before, 1).Single();
+                Assert.Equal(2, PrintedPages(job));
+                Assert.True(EveryPageShowsTheImage(job));
             });
         }
     }
