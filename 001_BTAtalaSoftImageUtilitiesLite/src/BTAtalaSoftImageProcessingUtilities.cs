@@ -71,6 +71,7 @@ namespace BTAtalaSoftImageUtilitiesLite
                 display = other.DisplayName;
                 bFilterConfigurable = other.FilterConfigurable;
                 description = other.Description;
+                filterCommand = other.FilterCommand;
             }
 
             public string Name { get { return name; } set { name = value; } }
@@ -180,9 +181,10 @@ namespace BTAtalaSoftImageUtilitiesLite
 
                         if (File.Exists(System.Windows.Forms.Application.StartupPath + "\\" + Filter_Configuration_Path + "\\" + filter + ".bin"))
                         {
-                            fs = new FileStream(System.Windows.Forms.Application.StartupPath + "\\" + Filter_Configuration_Path + "\\" + filter + ".bin", FileMode.Open);
-                            ic = (Atalasoft.Imaging.ImageProcessing.ImageCommand)(bformatter.Deserialize(fs));
-                            fs.Close();
+                            using (fs = new FileStream(System.Windows.Forms.Application.StartupPath + "\\" + Filter_Configuration_Path + "\\" + filter + ".bin", FileMode.Open))
+                            {
+                                ic = (Atalasoft.Imaging.ImageProcessing.ImageCommand)(bformatter.Deserialize(fs));
+                            }
                         }
 
                         f.FilterCommand = ic;
@@ -220,9 +222,10 @@ namespace BTAtalaSoftImageUtilitiesLite
                             Directory.CreateDirectory(System.Windows.Forms.Application.StartupPath + "\\" + Filter_Configuration_Path + "\\");
                         }
 
-                        FileStream fs = new FileStream(System.Windows.Forms.Application.StartupPath + "\\" + Filter_Configuration_Path + "\\" + f.Name + ".bin", FileMode.Create);
-                        bformatter.Serialize(fs, f.FilterCommand);
-                        fs.Close();
+                        using (FileStream fs = new FileStream(System.Windows.Forms.Application.StartupPath + "\\" + Filter_Configuration_Path + "\\" + f.Name + ".bin", FileMode.Create))
+                        {
+                            bformatter.Serialize(fs, f.FilterCommand);
+                        }
                     }
                 }
             }
@@ -432,7 +435,6 @@ namespace BTAtalaSoftImageUtilitiesLite
                     }
 
                     atalaSoftWorkspace.Save(rotatedImageFilePath, new TiffEncoder());
-                    atalaSoftWorkspace.Dispose();
                 }
 
                 return rotatedImageFilePath;
@@ -442,6 +444,10 @@ namespace BTAtalaSoftImageUtilitiesLite
                 BTUtilityComponents.BTUtilities.BTMessageBox("The following error occured in BTAtalasoftScanRotateImage180(): \r\n\r\n\t" + ex.Message, System.Windows.Forms.MessageBoxButtons.OK);
                 BTUtilityComponents.BTLog.BTLogInstance.Error(ex, "The following error occured in BTAtalasoftScanRotateImage180()");
                 return string.Empty;
+            }
+            finally
+            {
+                atalaSoftWorkspace.Dispose();
             }
         }
 
@@ -509,9 +515,6 @@ namespace BTAtalaSoftImageUtilitiesLite
                     {
                         originalImagesWorkspace.Save(noBlankPagesImgFilePath, new TiffEncoder());
                     }
-
-                    originalImagesWorkspace.Dispose();
-                    noBlankPagesWorkspace.Dispose();
                 }
 
                 return noBlankPagesImgFilePath;
@@ -521,6 +524,11 @@ namespace BTAtalaSoftImageUtilitiesLite
                 BTUtilityComponents.BTUtilities.BTMessageBox("The following error occured in BTRemoveBlankPages(): \r\n\r\n\t" + ex.Message, System.Windows.Forms.MessageBoxButtons.OK);
                 BTUtilityComponents.BTLog.BTLogInstance.Error(ex, "The following error occured in BTRemoveBlankPages()");
                 return string.Empty;
+            }
+            finally
+            {
+                originalImagesWorkspace.Dispose();
+                noBlankPagesWorkspace.Dispose();
             }
         }
 
@@ -550,7 +558,6 @@ namespace BTAtalaSoftImageUtilitiesLite
                     }
 
                     originalImagesWorkspace.Save(outputImageFilePath, new TiffEncoder());
-                    originalImagesWorkspace.Dispose();
                 }
 
                 return outputImageFilePath;
@@ -560,6 +567,10 @@ namespace BTAtalaSoftImageUtilitiesLite
                 BTUtilityComponents.BTUtilities.BTMessageBox("The following error occured in BTAtalasoftApplyImageProcessingCommand(): \r\n\r\n\t" + ex.Message, System.Windows.Forms.MessageBoxButtons.OK);
                 BTUtilityComponents.BTLog.BTLogInstance.Error(ex, "The following error occured in BTAtalasoftApplyImageProcessingCommand()");
                 return string.Empty;
+            }
+            finally
+            {
+                originalImagesWorkspace.Dispose();
             }
         }
 

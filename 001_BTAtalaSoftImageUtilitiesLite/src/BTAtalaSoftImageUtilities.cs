@@ -246,6 +246,13 @@ namespace BTAtalaSoftImageUtilitiesLite
                 BTLog.BTLogInstance.Error(ex, "The following error occured in BTAtalasoftLoadMultipleImageFiles()");
                 return false;
             }
+            finally
+            {
+                if (multiPageFile != null)
+                {
+                    multiPageFile.Close();
+                }
+            }
         }
 
         public static bool BTAtalasoftLoadMultipleImageFilesDocAnnView(DocumentAnnotationViewer davViewer, string sImageList, bool bAppend, string sTempDirectory, bool customAnnotationProvider)
@@ -332,10 +339,10 @@ namespace BTAtalaSoftImageUtilitiesLite
         {
             if (tnViewer.Items.Count > 0)
             {
+                List<AtalaFileStream> aImages = new List<AtalaFileStream>();
                 try
                 {
                     string sImageSavingTo = sTempDirectory + "BTCreateImageFromThumbnails" + Guid.NewGuid().ToString() + ".tif";
-                    List<AtalaFileStream> aImages = new List<AtalaFileStream>();
                     TiffFile saveImages = new TiffFile();
                     foreach (Thumbnail item in tnViewer.Items)
                     {
@@ -350,11 +357,6 @@ namespace BTAtalaSoftImageUtilitiesLite
 
                     saveImages.Save(sImageSavingTo);
 
-                    foreach (AtalaFileStream fileStreamObj in aImages)
-                    {
-                        fileStreamObj.Close();
-                    }
-
                     return sImageSavingTo;
                 }
                 catch (Exception ex)
@@ -362,6 +364,13 @@ namespace BTAtalaSoftImageUtilitiesLite
                     BTUtilities.BTMessageBox("The following error occured in BTAtalasoftCreateImageFromThumbnails(): \r\n\r\n\t" + ex.Message, MessageBoxButtons.OK);
                     BTLog.BTLogInstance.Error(ex, "The following error occured in BTAtalasoftCreateImageFromThumbnails()");
                     return String.Empty;
+                }
+                finally
+                {
+                    foreach (AtalaFileStream fileStreamObj in aImages)
+                    {
+                        fileStreamObj.Close();
+                    }
                 }
             }
             else
@@ -631,8 +640,11 @@ namespace BTAtalaSoftImageUtilitiesLite
                     }
 
                 }
-                File.Copy(savingPath, imageToBeAddedTo, true);
-                File.Delete(savingPath);
+                if (isInsertionImageValid)
+                {
+                    File.Copy(savingPath, imageToBeAddedTo, true);
+                    File.Delete(savingPath);
+                }
             }
             catch (Exception ex)
             {

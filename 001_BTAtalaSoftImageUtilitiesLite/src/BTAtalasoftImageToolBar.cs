@@ -253,8 +253,11 @@ namespace BTAtalaSoftImageUtilitiesLite
                             SetZoomMode(AutoZoomMode.None);
                         }
                         // Each click lowers the factor by 0.1 from its current value, so from 1.0
-                        // it goes to 0.9, then 0.8.
-                        anv1.Zoom -= .1;
+                        // it goes to 0.9, then 0.8, and no lower than 0.1.
+                        if (anv1.Zoom > .1)
+                        {
+                            anv1.Zoom = Math.Max(anv1.Zoom - .1, .1);
+                        }
                         break;
                     }
                 case "Rotate Left":

@@ -310,8 +310,8 @@ namespace SellaTix
                                 bwView.ProgressChanged += bwView_ProgressChanged;
                                 bwView.RunWorkerCompleted += bwView_RunWorkerCompleted;
                                 bwView.DoWork += bwView_DoWork;
-                                bwView.RunWorkerAsync(this.sImageSource);
                             }
+                            bwView.RunWorkerAsync(this.sImageSource);
                         }                        
                     }
                 }
@@ -347,6 +347,7 @@ namespace SellaTix
             {
                 sDefaultPrinter = prnSettings.PrinterName;
                 BTLog.BTLogInstance.Debug("SellaTix::TifViewer::doLoadPrinters()::Default Printer is: " + sDefaultPrinter);
+                comboBoxPrinters.Items.Clear();
 
                 foreach (string item in PrinterSettings.InstalledPrinters)
                 {
@@ -471,7 +472,10 @@ namespace SellaTix
                 tbImage.SetZoom(Atalasoft.Imaging.WinControls.AutoZoomMode.None);
             }
             this.tbImage.ZoomButtonsEnabled = true;
-            this.anv1.Zoom -= .10;            
+            if (this.anv1.Zoom > .10)
+            {
+                this.anv1.Zoom = Math.Max(this.anv1.Zoom - .10, .10);
+            }
         }
 
         /// <summary>
@@ -612,7 +616,7 @@ namespace SellaTix
                         bIsPrintcart = false;
                         bContinueWhenRetryable = false;
                     }
-                    else
+                    else if (BTIsExceptionRetryable(webEx))
                     {
                         bw.ReportProgress(0, sApplicationName + " Searching for the Document...");
                         bContinueWhenRetryable = true;
@@ -1007,7 +1011,10 @@ namespace SellaTix
             BTLog.BTLogInstance.Trace("PrintTIF()::The value of checkBoxPrintDialog is : " + checkBoxPrintDialog.Checked.ToString());
             try
             {
-                BTIncreaseAnnotationFontSizeForPrint(anv.CreateGraphics(), file, iCurrentFontSize, BTAtalasoftAnnotationUtilities.BTAnnotationLocation.TopRight);
+                using (Graphics graphics = anv.CreateGraphics())
+                {
+                    BTIncreaseAnnotationFontSizeForPrint(graphics, file, iCurrentFontSize, BTAtalasoftAnnotationUtilities.BTAnnotationLocation.TopRight);
+                }
 
                 BTAtalaSoftImageUtilities.BTInitializeAtalasoftDocumentAnnotationViewer(anv);                
                 BTAtalaSoftImageUtilities.BTAtalasoftLoadMultipleImageFilesDocAnnView(anv, file, false, this.BTSpecialFolderLocalApplicationData, true);
@@ -1027,9 +1034,10 @@ namespace SellaTix
                     pd = new PrintDialog();
                     pd.Document = ipd;
 
-                    // Display the dialog.
+                    // Display the dialog on the control's thread: the print cart runs PrintTIF on its
+                    // worker thread, whose multithreaded apartment cannot show a common dialog.
                     BTLog.BTLogInstance.Debug("PrintTIF()::About to call pd.ShowDialog(this)");
-                    if (pd.ShowDialog(this) == DialogResult.OK)
+                    if ((DialogResult)this.Invoke(new Func<DialogResult>(() => pd.ShowDialog(this))) == DialogResult.OK)
                     {
                         BTLog.BTLogInstance.Debug("PrintTIF()::User clicked OK in Print Dialog and we are about to print.");
                         bSee = true;
@@ -1087,7 +1095,10 @@ namespace SellaTix
                     imageCollection.Dispose();
                 imageCollection = null;
 
+                if (ipd != null)
+                    ipd.Dispose();
                 ipd = null;
+                anv.Dispose();
             }
             return false;
         }
@@ -1141,6 +1152,7 @@ namespace SellaTix
             bool bIsImageAltered = false;
             bool bSaveIntendend = false;
             BTUpdateableTiffFile utFile = null;
+            System.IO.FileStream fileStream = null;
 
             try
             {
@@ -1169,7 +1181,7 @@ namespace SellaTix
                         tmpAnnotationViewer.Open(utFile.CacheFilename, imageIndex);
                         tmpAnnotationViewer.Annotations.CurrentLayer = tmpAnnotationViewer.Annotations.Layers[imageIndex];
 
-                        System.IO.FileStream fileStream = new System.IO.FileStream(sourceImage, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                        fileStream = new System.IO.FileStream(sourceImage, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 
                         fileStream.Seek(0, System.IO.SeekOrigin.Begin);
 
@@ -1281,6 +1293,7 @@ namespace SellaTix
                 
                 if (tmpAnnotationViewer != null) { tmpAnnotationViewer.Dispose(); }
                 if (utFile != null) { utFile.Dispose(); }
+                if (fileStream != null) { fileStream.Close(); }
             }
         }
 
@@ -1706,8 +1719,8 @@ namespace SellaTix
                         bwPrint.ProgressChanged += bwPrint_ProgressChanged;
                         bwPrint.RunWorkerCompleted += bwPrint_RunWorkerCompleted;
                         bwPrint.DoWork += bwPrint_DoWork;
-                        bwPrint.RunWorkerAsync(arrImageList);
                     }
+                    bwPrint.RunWorkerAsync(arrImageList);
                 }
                 else
                 {
@@ -1801,8 +1814,8 @@ namespace SellaTix
                 {
                     BTLog.BTLogInstance.Debug("bwPrint_DoWork() started.  Processing document: " + sText);
 
-                    //Ensure string is not empty, then print
-                    if (!bHardError && sText != string.Empty)
+                    //Ensure the entry holds a document and its type, then print
+                    if (!bHardError && sText.Contains(","))
                     {
                         listItemPosition++;
                         arrSoftModeNodes = sText.Split(new char[] { ',' });
@@ -1817,7 +1830,6 @@ namespace SellaTix
                             BTLog.BTLogInstance.Debug("bwPrint_DoWork()::The following file is a TIF: " + sText);
                         }
 
-                        this.iMaxRetries = 10;
                         bResultSuccess = false;                        
 
                         iRetry = 0;
@@ -1847,7 +1859,7 @@ namespace SellaTix
                                     bIsPrintcart = false;
                                     bContinueWhenRetryable = false;
                                 }
-                                else
+                                else if (BTIsExceptionRetryable(webEx))
                                 {
                                     bwPrint.ReportProgress(0, sApplicationName + " Searching for the Document...");
                                     bContinueWhenRetryable = true;
@@ -2162,6 +2174,7 @@ namespace SellaTix
 
         protected override void OnHandleCreated(EventArgs e)
         {
+            base.OnHandleCreated(e);
             BTLog.BTLogInstance.Debug("TifViewer()::OnHandleCreated was fired.  Value of bStopMemClear is: " + bStopMemClear.ToString());
         }
 
@@ -2169,6 +2182,7 @@ namespace SellaTix
         {
             BTLog.BTLogInstance.Debug("TifViewer()::OnHandleDestroyed was fired.   Value of bStopMemClear is: " + bStopMemClear.ToString());
             bStopMemClear = true;
+            base.OnHandleDestroyed(e);
         }
     }
 }

@@ -22,6 +22,7 @@ namespace SellaTix.Tests
             Assert.Equal(17, filters.Select(f => f.Name).Distinct().Count());
             Assert.All(filters, f => Assert.False(string.IsNullOrEmpty(f.Description)));
             Assert.All(filters, f => Assert.Equal(Proc.BTCreateImageCommand(f.Name).GetType(), f.FilterCommand.GetType()));
+            Assert.All(filters, f => Assert.Same(f.FilterCommand, f.Clone().FilterCommand));
             Assert.IsType<DynamicThresholdCommand>(Proc.BTCreateImageCommand("Threshold"));
             Assert.Null(Proc.BTCreateImageCommand("Sharpen"));
             Assert.True(Proc.BTCheckImageFilterExists("Deskew", filters));

@@ -93,6 +93,11 @@ namespace SellaTix.Tests
                 toolbar.SetZoom(AutoZoomMode.FitToWidth);
                 Click(toolbar, "Zoom Out");
                 Assert.Equal(fitted - 0.1, anv.Zoom, 6);
+                for (int i = 0; i < 100; i++)
+                {
+                    Click(toolbar, "Zoom Out");
+                }
+                Assert.Equal(0.1, anv.Zoom, 6);
             });
         }
 

@@ -65,6 +65,11 @@ namespace SellaTix.Tests
                     BTAtalasoftImageToolBar toolbar = Ui.Find<BTAtalasoftImageToolBar>(viewer);
                     Assert.True(toolbar.ToolbarEnabled && toolbar.ToolbarVisible);
                     Assert.Contains(shown, s => s.Contains("Downloaded"));
+
+                    server.Serve("/other.tif", File.ReadAllBytes(TestTiff.Write(TestTiff.Folder() + "other.tif", 200, 208)));
+                    viewer.imageSrc = server.Url("/other.tif");
+                    Assert.True(Ui.WaitFor(() => tnv.Items.Count == 2 && status.Text == Title));
+                    Assert.Equal(200, Ui.Find<AnnotateViewer>(viewer).Image.Width);
                 }
             });
         }
@@ -124,26 +129,40 @@ namespace SellaTix.Tests
                     viewer.zoomOut();
                     Assert.Equal(fitted - 0.1, anv.Zoom, 6);
                     Assert.Equal(AutoZoomMode.None, anv.AutoZoom);
+                    for (int i = 0; i < 100; i++)
+                    {
+                        viewer.zoomOut();
+                    }
+                    Assert.Equal(0.1, anv.Zoom, 6);
                 }
             });
         }
 
         [Fact]
-        public void ADocumentThatIsNotThereEndsInTheSupportMessageAfterMaxRetries()
+        public void ADocumentThatIsNotThereOrAServerThatStaysDownEndsInTheSupportMessage()
         {
             Ui.Run(() =>
             {
                 using (DocServer server = Documents())
                 {
                     TifViewer viewer = Show();
+                    UltraStatusBar status = Ui.Find<UltraStatusBar>(viewer);
+                    int searches = 0;
+                    status.TextChanged += delegate { searches += status.Text.EndsWith("Searching for the Document...") ? 1 : 0; };
                     int shown = Ui.Messages.Length;
                     viewer.maxRetries = 3;
 
                     viewer.imageSrc = server.Url("/missing.tif");
 
-                    Assert.True(Ui.WaitFor(() => Ui.Messages.Skip(shown).Any(m => m.Contains("contact PelteFen support"))));
-                    Assert.Equal(3, server.Requests("/missing.tif"));
+                    Assert.True(Ui.WaitFor(() => Ui.Messages.Skip(shown).Any(m => m.Contains("contact PelteFen support")) && status.Text == Title));
+                    Assert.Equal(1, server.Requests("/missing.tif"));
+                    Assert.Equal(0, searches);
                     Assert.Empty(Ui.Find<ThumbnailView>(viewer).Items);
+
+                    shown = Ui.Messages.Length;
+                    viewer.imageSrc = "http://127.0.0.1:" + DocServer.FreePort() + "/doc.tif";
+                    Assert.True(Ui.WaitFor(() => Ui.Messages.Skip(shown).Any(m => m.Contains("contact PelteFen support")) && status.Text == Title));
+                    Assert.Equal(2, searches);
                 }
             });
         }
@@ -240,6 +259,12 @@ namespace SellaTix.Tests
                 Assert.Empty(Directory.GetFiles(temp));
                 Assert.Contains(Ui.Messages, m => m.Contains("Static Constructor"));
                 Assert.Equal(Title, Ui.Find<UltraStatusBar>(viewer).Text);
+
+                int handleEvents = 0;
+                viewer.HandleDestroyed += delegate { handleEvents++; };
+                viewer.HandleCreated += delegate { handleEvents++; };
+                typeof(Control).GetMethod("RecreateHandle", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(viewer, null);
+                Assert.Equal(2, handleEvents);
             });
         }
     }
