@@ -150,14 +150,14 @@ namespace BTAtalaSoftImageUtilitiesLite
 
                 foreach (string s in lImageFilterNames)
                 {
-                    BTAtalasoftImageFilterInfo btatif = new BTAtalasoftImageFilterInfo();
-                    btatif.Name = s;
-                    btatif.DisplayName = s;
-                    btatif.Description = lImageFilterDescriptions[lImageFilterNames.IndexOf(s)];
-                    btatif.FilterCommand = lImageFilterCommands[lImageFilterNames.IndexOf(s)];
-                    btatif.FilterConfigurable = lImageFilterCommandConfiguration[lImageFilterNames.IndexOf(s)];
+                    BTAtalasoftImageFilterInfo filterInfo = new BTAtalasoftImageFilterInfo();
+                    filterInfo.Name = s;
+                    filterInfo.DisplayName = s;
+                    filterInfo.Description = lImageFilterDescriptions[lImageFilterNames.IndexOf(s)];
+                    filterInfo.FilterCommand = lImageFilterCommands[lImageFilterNames.IndexOf(s)];
+                    filterInfo.FilterConfigurable = lImageFilterCommandConfiguration[lImageFilterNames.IndexOf(s)];
 
-                    availableImageFilters.Add(btatif);
+                    availableImageFilters.Add(filterInfo);
                 }
             }
         }
@@ -183,7 +183,7 @@ namespace BTAtalaSoftImageUtilitiesLite
                         {
                             using (fs = new FileStream(System.Windows.Forms.Application.StartupPath + "\\" + Filter_Configuration_Path + "\\" + filter + ".bin", FileMode.Open))
                             {
-                                ic = (Atalasoft.Imaging.ImageProcessing.ImageCommand)(bformatter.Deserialize(fs));
+                                ic = (ImageCommand)bformatter.Deserialize(fs);
                             }
                         }
 

@@ -403,14 +403,14 @@ namespace BTAtalaSoftImageUtilitiesLite
         #endregion BTAtalasoftUtilites
 
         #region Atalasoft Byte Aligning Image
-        public static bool BTByteAlignImage(String sSaveFileName3, String btByteAlignFile)
+        public static bool BTByteAlignImage(String sSourceFileName, String btByteAlignFile)
         {
-            if (File.Exists(sSaveFileName3))
+            if (File.Exists(sSourceFileName))
             {
                 TiffDecoder tifDecoder = new TiffDecoder();
-                int i_even = 0;
+                int iWidthPadding = 0;
                 int imageCount = 0;
-                using (AtalaFileStream fs = new AtalaFileStream(sSaveFileName3, FileMode.Open, FileAccess.Read))
+                using (AtalaFileStream fs = new AtalaFileStream(sSourceFileName, FileMode.Open, FileAccess.Read))
                 {
                     if (fs == null)
                     {
@@ -433,19 +433,18 @@ namespace BTAtalaSoftImageUtilitiesLite
 
                         if (img.Width % 8 != 0)
                         {
-                            string sTempFileName = sSaveFileName3;
-                            BTUtilities.BTCopyTemporaryFile(sSaveFileName3, btByteAlignFile);
+                            BTUtilities.BTCopyTemporaryFile(sSourceFileName, btByteAlignFile);
                             Workspace workspace = new Workspace();
                             workspace.Open(btByteAlignFile);
-                            for (int loop = i_even; loop < workspace.Images.Count; loop++)
+                            for (int loop = iWidthPadding; loop < workspace.Images.Count; loop++)
                             {
 
                                 if (workspace.Images[loop].Width % 8 != 0)
                                 {
-                                    i_even = 8 - workspace.Images[loop].Width % 8;
+                                    iWidthPadding = 8 - workspace.Images[loop].Width % 8;
 
                                     workspace.Images.Current = workspace.Images[loop];
-                                    workspace.ApplyCommand(new ResampleCommand(new Size(workspace.Images[loop].Width + i_even, workspace.Images[loop].Height)));
+                                    workspace.ApplyCommand(new ResampleCommand(new Size(workspace.Images[loop].Width + iWidthPadding, workspace.Images[loop].Height)));
                                 }
                             }
 
@@ -531,16 +530,16 @@ namespace BTAtalaSoftImageUtilitiesLite
             try
             {
                 string savingPath = sTempDirectory + "BTUpdateAtalasoftImage" + Guid.NewGuid().ToString() + ".tif";
-                TiffFile registerToInfo = new TiffFile();
+                TiffFile tiffFile = new TiffFile();
 
                 using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.ReadWrite))
                 {
-                    registerToInfo.Read(fs);
-                    registerToInfo.Images[page] = new TiffDirectory(image, new TiffEncoder());
+                    tiffFile.Read(fs);
+                    tiffFile.Images[page] = new TiffDirectory(image, new TiffEncoder());
 
                     using (FileStream newfs = new FileStream(savingPath, FileMode.OpenOrCreate, FileAccess.ReadWrite))
                     {
-                        registerToInfo.Save(newfs);
+                        tiffFile.Save(newfs);
                     }
                     fs.Close();
                 }
@@ -559,16 +558,16 @@ namespace BTAtalaSoftImageUtilitiesLite
             try
             {
                 string savingPath = sTempDirectory + "BTDeleteImagePage" + Guid.NewGuid().ToString() + ".tif";
-                TiffFile registerToInfo = new TiffFile();
+                TiffFile tiffFile = new TiffFile();
 
                 using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.ReadWrite))
                 {
-                    registerToInfo.Read(fs);
-                    registerToInfo.Images.RemoveAt(page);
+                    tiffFile.Read(fs);
+                    tiffFile.Images.RemoveAt(page);
 
                     using (FileStream newfs = new FileStream(savingPath, FileMode.OpenOrCreate, FileAccess.ReadWrite))
                     {
-                        registerToInfo.Save(newfs);
+                        tiffFile.Save(newfs);
                     }
                     fs.Close();
                 }

@@ -48,7 +48,7 @@ namespace BTAtalaSoftImageUtilitiesLite
                                 //the TiffDecoder.GetTiffTag is a static method that takes the tag id,
                                 //the stream and the frame index
                                 //the WANG annotations are in tag 32932
-                                TiffTag tt = TiffDecoder.GetTiffTag(32932, fs, frameIndex);
+                                TiffTag tt = TiffDecoder.GetTiffTag((int)TiffTagID.Annotation, fs, frameIndex);
                                 if (tt != null)
                                 {
                                     //get the byte[] from the tiff tag

@@ -39,7 +39,7 @@ namespace BTAtalaSoftImageUtilitiesLite
         /// Read and written through BTCurrentZoomMode. SetZoomMode sets it to the mode it gives
         /// the viewer.
         /// </summary>
-        AutoZoomMode iCurrentZoomMode = AutoZoomMode.FitToWidth;
+        AutoZoomMode currentZoomMode = AutoZoomMode.FitToWidth;
         int iCurrentVisiblePage = 1;
         /// <summary>
         /// Passed to BTUpdateAtalasoftImage each time a rotated frame is written back to its file.
@@ -133,11 +133,11 @@ namespace BTAtalaSoftImageUtilitiesLite
         {
             get
             {
-                return iCurrentZoomMode;
+                return currentZoomMode;
             }
             set
             {
-                iCurrentZoomMode = value;
+                currentZoomMode = value;
             }
         }
         /// <summary>
@@ -296,7 +296,7 @@ namespace BTAtalaSoftImageUtilitiesLite
             // the designer order None, Best Fit, Best Fit Shrink Only, Fit to Width, Fit to
             // Height. Inserting any non-menu item, such as a separator, makes the casts throw.
             anv1.AutoZoom = mode;
-            iCurrentZoomMode = mode;
+            currentZoomMode = mode;
             ToolStripMenuItem tsi;
 
             tsi = (ToolStripMenuItem)toolStripDropDownButton2.DropDownItems[0];
@@ -447,7 +447,6 @@ namespace BTAtalaSoftImageUtilitiesLite
                 {
                     if (tnv1.SelectedItems.Count > 0)
                     {
-                        string selectedFile = tnv1.SelectedItems[0].FilePath;
                         foreach (Thumbnail t in tnv1.SelectedItems)
                         {
                             // Clearing first leaves the viewer holding only the frame being
