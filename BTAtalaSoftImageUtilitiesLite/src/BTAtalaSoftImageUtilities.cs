@@ -258,9 +258,6 @@ namespace BTAtalaSoftImageUtilitiesLite
         public static bool BTAtalasoftLoadMultipleImageFilesDocAnnView(DocumentAnnotationViewer davViewer, string sImageList, bool bAppend, string sTempDirectory, bool customAnnotationProvider)
         {
             string[] sImageArray = sImageList.Split(',');
-            TiffFile multiPageOutput = null;
-            FileStream multiPageFile = null;
-            string sMultiFilePath = sTempDirectory + "BTAtalasoftLoadMultipleImageFiles" + Guid.NewGuid().ToString() + ".tif";
             bool isFirstImage = true;
 
             try

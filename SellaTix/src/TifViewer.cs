@@ -53,7 +53,6 @@ namespace SellaTix
         // Plugin properties that can be determined at runtime
         private string sVersion = "3.03";
         private string sApplicationName = "Peltefen Image Plugin";
-        private string strVersionString = string.Empty;
         // Plugin properties that MUST be set
         private string sImageSource = string.Empty;
         private bool bOverLayPrint = false;
@@ -685,10 +684,6 @@ namespace SellaTix
 
                 return sDownloadedFile;
             }
-            catch (Exception)
-            {
-                throw;
-            }
             finally
             {
                 this.bStopMemClear = false;
@@ -779,8 +774,6 @@ namespace SellaTix
         /// </summary>
         private bool BTLoadPixImages(string sImageList, bool bAppend)
         {
-            string sFileName = string.Empty;
-            string sMessage = string.Empty;
             try
             {
                 BTLog.BTLogInstance.Trace("SellaTix::TifViewer::BTLoadPixImages fired.");
@@ -863,76 +856,68 @@ namespace SellaTix
             string sTifPath = string.Empty;
             string sFileReturn = string.Empty;
             HttpWebRequest httpreq = null;
-            string strResponse = string.Empty;
             byte[] arrBuffer, byteArray;
             long TotalSize = 0;
             long currentProgressPosition = 0;
 
-            try
-            {
-                BTLog.BTLogInstance.Trace("SellaTix::TifViewer::BTDownloadFile() fired. Requested resource to download is: \r\n\r\n\t" + sFileToDownloadUrl);
-                // Create a web request for the specified remote file name
-                httpreq = (HttpWebRequest)WebRequest.Create(sFileToDownloadUrl);
+            BTLog.BTLogInstance.Trace("SellaTix::TifViewer::BTDownloadFile() fired. Requested resource to download is: \r\n\r\n\t" + sFileToDownloadUrl);
+            // Create a web request for the specified remote file name
+            httpreq = (HttpWebRequest)WebRequest.Create(sFileToDownloadUrl);
 
-                        using (HttpWebResponse response = (HttpWebResponse)httpreq.GetResponse())
-                        {
-                            TotalSize = response.ContentLength;
-                            using (BinaryReader tmreader = new BinaryReader(response.GetResponseStream()))
-                            {
-                                using (MemoryStream memStream = new MemoryStream())
-                                {
-                                    //while still receiving data from the buffer read in blocks of 1024 bytes
-                                    arrBuffer = tmreader.ReadBytes(1024);
-                                    currentProgressPosition = 1024;
-                                    bw.ReportProgress(0, sApplicationName + " " + this.sVersion + " - Downloaded " + currentProgressPosition.ToString() + " of " + TotalSize.ToString() + " bytes.");
-                                    while (arrBuffer.Length > 0)
-                                    {
-                                        memStream.Write(arrBuffer, 0, arrBuffer.Length);
-                                        arrBuffer = tmreader.ReadBytes(1024);
-                                        currentProgressPosition += 1024;
-                                        bw.ReportProgress(0, sApplicationName + " " + this.sVersion + " - Downloaded " + currentProgressPosition.ToString() + " of " + TotalSize.ToString() + " bytes.");
-                                    }
-                                    byteArray = new byte[memStream.Length];
-                                    memStream.Position = 0;
-                                    memStream.Read(byteArray, 0, byteArray.Length);
-                                }
-                            }
-                        }
-
-                        switch (type)
-                        {
-                            case BTFileType.PDF:
-                                BTLog.BTLogInstance.Trace("SellaTix::TifViewer::BTDownloadFile::We have downloaded a PDF");
-                                sPdfPath = this.BTSpecialFolderLocalApplicationData + "\\BTPDF" + Guid.NewGuid().ToString() + ".pdf";
-                                // The buffer now contains the entire file, save the file
-                                using (FileStream file = new FileStream(sPdfPath, FileMode.Create))
-                                {
-                                    file.Write(byteArray, 0, byteArray.Length);
-                                }
-                                bw.ReportProgress(0, sApplicationName + " " + this.sVersion + " - PDF Download Completed.");
-                                sFileReturn = sPdfPath;
-                                break;
-                            case BTFileType.TIF:
-                                BTLog.BTLogInstance.Trace("SellaTix::TifViewer::BTDownloadFile::We have downloaded a TIF");
-                                sTifPath = this.BTSpecialFolderLocalApplicationData + "\\BTTIF" + Guid.NewGuid().ToString() + ".tif";
-                                // The buffer now contains the entire file, save the file
-                                using (FileStream file = new FileStream(sTifPath, FileMode.Create))
-                                {
-                                    file.Write(byteArray, 0, byteArray.Length);
-                                }
-                                bw.ReportProgress(0, sApplicationName + " " + this.sVersion + " - TIF Download Completed.");
-                                sFileReturn = sTifPath;
-                                break;
-                            default:
-                                return sFileReturn;
-                        }
-                        BTLog.BTLogInstance.Trace("SellaTix::TifViewer::BTDownloadFile::The following file is being returned to the caller: " + sFileReturn);
-                        return sFileReturn;
-            }
-            catch (Exception)
+            using (HttpWebResponse response = (HttpWebResponse)httpreq.GetResponse())
             {
-                throw;
+                TotalSize = response.ContentLength;
+                using (BinaryReader tmreader = new BinaryReader(response.GetResponseStream()))
+                {
+                    using (MemoryStream memStream = new MemoryStream())
+                    {
+                        //while still receiving data from the buffer read in blocks of 1024 bytes
+                        arrBuffer = tmreader.ReadBytes(1024);
+                        currentProgressPosition = 1024;
+                        bw.ReportProgress(0, sApplicationName + " " + this.sVersion + " - Downloaded " + currentProgressPosition.ToString() + " of " + TotalSize.ToString() + " bytes.");
+                        while (arrBuffer.Length > 0)
+                        {
+                            memStream.Write(arrBuffer, 0, arrBuffer.Length);
+                            arrBuffer = tmreader.ReadBytes(1024);
+                            currentProgressPosition += 1024;
+                            bw.ReportProgress(0, sApplicationName + " " + this.sVersion + " - Downloaded " + currentProgressPosition.ToString() + " of " + TotalSize.ToString() + " bytes.");
+                        }
+                        byteArray = new byte[memStream.Length];
+                        memStream.Position = 0;
+                        memStream.Read(byteArray, 0, byteArray.Length);
+                    }
+                }
             }
+
+            switch (type)
+            {
+                case BTFileType.PDF:
+                    BTLog.BTLogInstance.Trace("SellaTix::TifViewer::BTDownloadFile::We have downloaded a PDF");
+                    sPdfPath = this.BTSpecialFolderLocalApplicationData + "\\BTPDF" + Guid.NewGuid().ToString() + ".pdf";
+                    // The buffer now contains the entire file, save the file
+                    using (FileStream file = new FileStream(sPdfPath, FileMode.Create))
+                    {
+                        file.Write(byteArray, 0, byteArray.Length);
+                    }
+                    bw.ReportProgress(0, sApplicationName + " " + this.sVersion + " - PDF Download Completed.");
+                    sFileReturn = sPdfPath;
+                    break;
+                case BTFileType.TIF:
+                    BTLog.BTLogInstance.Trace("SellaTix::TifViewer::BTDownloadFile::We have downloaded a TIF");
+                    sTifPath = this.BTSpecialFolderLocalApplicationData + "\\BTTIF" + Guid.NewGuid().ToString() + ".tif";
+                    // The buffer now contains the entire file, save the file
+                    using (FileStream file = new FileStream(sTifPath, FileMode.Create))
+                    {
+                        file.Write(byteArray, 0, byteArray.Length);
+                    }
+                    bw.ReportProgress(0, sApplicationName + " " + this.sVersion + " - TIF Download Completed.");
+                    sFileReturn = sTifPath;
+                    break;
+                default:
+                    return sFileReturn;
+            }
+            BTLog.BTLogInstance.Trace("SellaTix::TifViewer::BTDownloadFile::The following file is being returned to the caller: " + sFileReturn);
+            return sFileReturn;
         }
 
         /// <summary>
@@ -1005,7 +990,7 @@ namespace SellaTix
             int iLeftMargin = 0;            
             int iRightMargin = 0;
             int iCurrentFontSize = 14;    
-            bool bSee = true;
+            bool bPrintConfirmed = true;
             
             BTLog.BTLogInstance.Trace("PrintTIF()::The following file is about to be printed: " + file);
             BTLog.BTLogInstance.Trace("PrintTIF()::The value of checkBoxPrintDialog is : " + checkBoxPrintDialog.Checked.ToString());
@@ -1040,20 +1025,19 @@ namespace SellaTix
                     if ((DialogResult)this.Invoke(new Func<DialogResult>(() => pd.ShowDialog(this))) == DialogResult.OK)
                     {
                         BTLog.BTLogInstance.Debug("PrintTIF()::User clicked OK in Print Dialog and we are about to print.");
-                        bSee = true;
+                        bPrintConfirmed = true;
                     }
                     else
                     {
-                        bSee = false;
+                        bPrintConfirmed = false;
                     }
                 }
                 else
                 {
-                    bSee = true;
+                    bPrintConfirmed = true;
                 }
 
-                if (bSee)
-   
+                if (bPrintConfirmed)
                 {
                     iPageHeight = ipd.DefaultPageSettings.PaperSize.Height;
                     iPageWidth = ipd.DefaultPageSettings.PaperSize.Width;
@@ -1073,8 +1057,8 @@ namespace SellaTix
                         iRightMargin = (int)Math.Floor(iPageWidth - area.Right + 1);
                     }
 
-                    Margins oldMargin = new Margins(iLeftMargin, iRightMargin, iTopMargin, iBottomMargin);
-                    ipd.DefaultPageSettings.Margins = oldMargin;
+                    Margins printMargin = new Margins(iLeftMargin, iRightMargin, iTopMargin, iBottomMargin);
+                    ipd.DefaultPageSettings.Margins = printMargin;
                     ipd.Print();
                 }
 
@@ -1143,14 +1127,10 @@ namespace SellaTix
         private void BTIncreaseAnnotationFontSizeForPrint(Graphics graphics, string sourceImage, int iFontSize, BTAtalasoftAnnotationUtilities.BTAnnotationLocation location)
         {
             AnnotateViewer tmpAnnotationViewer = null;
-            LayerAnnotation tmpLayer = null;
             int iImageHeightPixels = 0;
             int iImageWidthPixels = 0;
-            bool hParseSuccess = false;
-            bool wParseSuccess = false;
-            string sMessage = string.Empty;
             bool bIsImageAltered = false;
-            bool bSaveIntendend = false;
+            bool bSaveIntended = false;
             BTUpdateableTiffFile utFile = null;
             System.IO.FileStream fileStream = null;
 
@@ -1186,17 +1166,17 @@ namespace SellaTix
                         fileStream.Seek(0, System.IO.SeekOrigin.Begin);
 
                         TiffTag annTag = Atalasoft.Imaging.Codec.TiffDecoder.GetTiffTag((int)TiffTagID.Annotation, fileStream, imageIndex);
-                        TiffTag iHeight = Atalasoft.Imaging.Codec.TiffDecoder.GetTiffTag((int)TiffTagID.ImageLength, fileStream, imageIndex);
-                        TiffTag iWidth = Atalasoft.Imaging.Codec.TiffDecoder.GetTiffTag((int)TiffTagID.ImageWidth, fileStream, imageIndex);
+                        TiffTag heightTag = Atalasoft.Imaging.Codec.TiffDecoder.GetTiffTag((int)TiffTagID.ImageLength, fileStream, imageIndex);
+                        TiffTag widthTag = Atalasoft.Imaging.Codec.TiffDecoder.GetTiffTag((int)TiffTagID.ImageWidth, fileStream, imageIndex);
 
-                        if (iHeight != null)
+                        if (heightTag != null)
                         {
-                            hParseSuccess = int.TryParse(iHeight.Data.ToString(), out iImageHeightPixels);
+                            int.TryParse(heightTag.Data.ToString(), out iImageHeightPixels);
                         }
 
-                        if (iWidth != null)
+                        if (widthTag != null)
                         {
-                            wParseSuccess = int.TryParse(iWidth.Data.ToString(), out iImageWidthPixels);
+                            int.TryParse(widthTag.Data.ToString(), out iImageWidthPixels);
                         }
 
                         System.Drawing.Size imageSize = new System.Drawing.Size(iImageWidthPixels, iImageHeightPixels);
@@ -1258,7 +1238,7 @@ namespace SellaTix
                                                 }
                                                 tmpTextAnn.Location = tmpxy;
                                                 bIsImageAltered = true;
-                                                bSaveIntendend = true;
+                                                bSaveIntended = true;
                                             }
                                         }
 
@@ -1279,7 +1259,7 @@ namespace SellaTix
                 }
                 //This is to refresh the change for saving above, this seems to be redundant, but is needed to
                 // prevent erasing the current image.
-                if (bSaveIntendend)
+                if (bSaveIntended)
                 {
                     if (utFile != null) utFile.Save(sourceImage);
                 }
@@ -1395,7 +1375,6 @@ namespace SellaTix
                 {
                     if (tnw1.SelectedItems.Count > 0)
                     {
-                        string sTempFileName = tnw1.SelectedItems[0].FilePath;
                         foreach (Thumbnail selectedItem in tnw1.SelectedItems)
                         {
                             //Clear the Annotation Viewer control first to prevent javascript errors.
@@ -1492,7 +1471,6 @@ namespace SellaTix
             }
 
             BTUtilities.ApplicationTitle = SellaTix.Properties.Settings1.Default.appName;
-            string sProcessPath = System.IO.Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath);            
             BTLog.BTLogInstance.Trace("TifViewer()::OnLoad() overriden method was fired.");
             this.BTLocalLowFolderLocation = BTGetKnownFolderPath();
 
@@ -1917,7 +1895,7 @@ namespace SellaTix
                             }
                             else
                             {   
-                                bwPrint.ReportProgress(0, sApplicationName + " Sending " + arrSoftModeNodes[1].ToString() + " (Document " + listItemPosition.ToString() + " of " + listItemCount.ToString() +  " to " + sSelectedPrinter + ")");
+                                bwPrint.ReportProgress(0, sApplicationName + " Sending " + arrSoftModeNodes[1] + " (Document " + listItemPosition.ToString() + " of " + listItemCount.ToString() +  " to " + sSelectedPrinter + ")");
                                 BTLog.BTLogInstance.Debug("bwPrint_DoWork()::We are about to call PrintTIF for downloaded file: " + sFileToPrint);
                                 PrintTIF(sFileToPrint);
                             }
@@ -1963,7 +1941,7 @@ namespace SellaTix
         {
             this.ultraStatusBarPluginStatus.Text = (string)e.UserState;
         }
-        #endregion //Background Worker Events
+        #endregion //Control Events
 
         #region AppDomain Event Handlers
 
@@ -2006,7 +1984,7 @@ namespace SellaTix
                 }
 
                 // Allocate buffer for integrity level information.
-                TokenInformation = Marshal.AllocHGlobal(info); ;
+                TokenInformation = Marshal.AllocHGlobal(info);
 
                 if (TokenInformation == IntPtr.Zero)
                 {
