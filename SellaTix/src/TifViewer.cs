@@ -770,7 +770,7 @@ namespace SellaTix
         }
 
         /// <summary>
-        /// This thread performs the operation to load the pix images into the Threadnail Viewer and Annotation Viewer
+        /// This thread performs the operation to load the pix images into the Thumbnail Viewer and Annotation Viewer
         /// </summary>
         private bool BTLoadPixImages(string sImageList, bool bAppend)
         {
